@@ -146,7 +146,24 @@ namespace ZentaVel.Core.Models
         public virtual ICollection<BranchLocation> BranchLocations { get; set; } = new List<BranchLocation>();
     }
 
+    /// <summary>
+    /// Represents a device type (e.g. PC, laptop, server)
+    /// </summary>
+    [Table("DeviceTypes")]
+    public class DeviceType
+    {
+        [Key]
+        public int Id { get; set; }
 
+        /// <summary>Short code used in generated host names (e.g. "PC", "SRV")</summary>
+        [Required]
+        [MaxLength(20)]
+        public string Code { get; set; } = string.Empty;
+
+        /// <summary>Name shown to the user</summary>
+        [MaxLength(100)]
+        public string? Description { get; set; }
+    }
 
     /// <summary>
     /// Represents an ESET authentication response

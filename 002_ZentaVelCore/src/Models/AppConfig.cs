@@ -18,12 +18,54 @@ namespace ZentaVel.Core.Models
         public ApiOptions Api { get; set; } = null!;
         public TeamViewerOptions TeamViewer { get; set; } = null!;
         public List<SoftwareItem> ExternalSoftware { get; set; } = null!;
+        public UpdateConfig Updates { get; set; } = null!;
     }
 
     public class PathsOptions
     {
         public string OutputDirectory { get; set; } = null!;
         public string LocalIconsPath { get; set; } = null!;
+    }
+
+    public class FtpOptions
+    {
+        public string Host { get; set; } = null!;
+        public string User { get; set; } = null!;
+        public string Pass { get; set; } = null!;
+        public int Port { get; set; }
+        /// <summary>Milliseconds.</summary>
+        public int ConnectTimeout { get; set; }
+        /// <summary>Milliseconds.</summary>
+        public int ReadTimeout { get; set; }
+        public string ArchivesPath { get; set; } = null!;
+        public int UploadTimeoutMinutes { get; set; }
+    }
+
+    public class MirorexOptions
+    {
+        public string Host { get; set; } = null!;
+        public string User { get; set; } = null!;
+        public string Pass { get; set; } = null!;
+        public int Port { get; set; }
+        public string MirorexArchivePath { get; set; } = null!;
+        public string BasePath { get; set; } = null!;
+    }
+
+    /// <summary>
+    /// The ESET account that EsetService signs in with.
+    /// </summary>
+    public class AuthOptions
+    {
+        public string User { get; set; } = null!;
+        public string Pass { get; set; } = null!;
+        public string TokenUrl { get; set; } = null!;
+        public string InstallersUrl { get; set; } = null!;
+    }
+
+    public class UpdateConfig
+    {
+        public string UpdateUrl { get; set; } = null!;
+        public string AccessToken { get; set; } = null!;
     }
 
     public class TeamViewerOptions
