@@ -25,6 +25,8 @@ namespace ZentaVel.Core.Models
     {
         public string OutputDirectory { get; set; } = null!;
         public string LocalIconsPath { get; set; } = null!;
+        /// <summary>Local folder of the database archives that "Wyślij archiwum" sends.</summary>
+        public string ArchivesDirectory { get; set; } = null!;
     }
 
     public class FtpOptions
