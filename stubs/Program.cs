@@ -1,6 +1,6 @@
 /*
- * STAND-IN, not the real servers: a small in-memory replacement of the company API (and of the
- * ESET account service) for tests and manual runs on this machine. Data comes from seed.json
+ * STAND-IN, not the real servers: a small in-memory replacement of the company API and of the
+ * ESET account service for tests and manual runs on this machine. Data comes from seed.json
  * beside it and lives in memory until the process ends. Routes are those of shared/DESIGN.md.
  *
  *   dotnet run --project stubs -- --urls http://127.0.0.1:5080
@@ -141,8 +141,54 @@ public static class StubApp
             return Results.File(zip.ToArray(), "application/zip", $"licencja_mirorex_{branchLocationId}.zip");
         });
 
+        // ESET account service: password sign-in, installer list for a token it issued, and each
+        // installer's bytes under its downloadUrl.
+        app.MapPost("/eset/oauth/token", async (HttpRequest request) =>
+        {
+            var form = await request.ReadFormAsync();
+            if (form["grant_type"] != "password" || form["username"] != store.Eset.User || form["password"] != store.Eset.Password)
+                return Results.Json(new { error = "invalid_grant" }, statusCode: 401);
+            var token = Guid.NewGuid().ToString("N");
+            lock (store) store.EsetTokens.Add(token);
+            return Results.Ok(new EsetAuthResponse { AccessToken = token });
+        });
+
+        app.MapGet("/eset/installers", (HttpRequest request) =>
+        {
+            var token = request.Headers.Authorization.ToString().Replace("Bearer ", "");
+            lock (store)
+            {
+                if (!store.EsetTokens.Contains(token)) return Results.Unauthorized();
+            }
+            var installers = store.Eset.Installers.Select(i => new EsetInstaller
+            {
+                Id = i.Uuid,
+                InstallerName = i.DisplayName,
+                ActivatedProducts = i.ActivatedProducts,
+                DownloadUrl = $"{request.Scheme}://{request.Host}/eset/download/{i.Uuid}/{i.FileName}"
+            }).ToList();
+            return Results.Ok(new EsetInstallerResponse { Installers = installers });
+        });
+
+        app.MapGet("/eset/download/{uuid}/{fileName}", (string uuid, string fileName) =>
+        {
+            var installer = store.Eset.Installers.FirstOrDefault(i => i.Uuid == uuid && i.FileName == fileName);
+            return installer == null
+                ? Results.NotFound()
+                : Results.File(Encoding.UTF8.GetBytes($"ESET installer {installer.Uuid}: {installer.DisplayName}"), "application/octet-stream", installer.FileName);
+        });
+
         return app;
     }
+}
+
+public record StubInstaller(string Uuid, string DisplayName, string FileName, List<EsetActivatedProduct> ActivatedProducts);
+
+public class EsetAccount
+{
+    public string User { get; set; } = string.Empty;
+    public string Password { get; set; } = string.Empty;
+    public List<StubInstaller> Installers { get; set; } = new();
 }
 
 public record LoginRequest(string Username, string Password);
@@ -159,6 +205,8 @@ public class Store
     public List<BranchLicense> BranchLicenses { get; set; } = new();
     public List<RegisteredDevice> Devices { get; } = new();
     public Dictionary<string, string> Sessions { get; } = new();
+    public EsetAccount Eset { get; set; } = new();
+    public HashSet<string> EsetTokens { get; } = new();
 
     public string? MirorexLicence(int branchLocationId) =>
         BranchLicenses.FirstOrDefault(l => l.BranchLocationId == branchLocationId && !string.IsNullOrEmpty(l.MirorexLic))?.MirorexLic;
