@@ -21,12 +21,15 @@ public class ModelTests
 
         foreach (var section in typeof(AppConfig).GetProperties())
         {
-            if (typeof(IList).IsAssignableFrom(section.PropertyType)) continue;
             var value = section.GetValue(config);
             Assert.True(value != null, $"section {section.Name} is missing");
+            if (value is IList) continue;
             foreach (var setting in section.PropertyType.GetProperties())
                 Assert.True(setting.GetValue(value) != null, $"{section.Name}.{setting.Name} is missing");
         }
+        Assert.NotEmpty(config.ExternalSoftware);
+        Assert.All(config.ExternalSoftware, s => Assert.DoesNotContain(
+            new[] { s.Name, s.Category, s.SourceType == SoftwareSourceType.Ftp ? s.RemotePath : s.Url }, string.IsNullOrEmpty));
     }
 
     [Theory]

@@ -511,7 +511,7 @@ public partial class MainViewModel : ObservableObject
     {
         try
         {
-            var updateInfo = await _updateService.CheckForUpdatesAsync();
+            dynamic updateInfo = await _updateService.CheckForUpdatesAsync();
             
             if (updateInfo != null)
             {

@@ -11,9 +11,10 @@ namespace ZentaVel.UI.Views
     {
         private readonly AppConfig _config;
 
-        public AboutView(AppConfig config)
+        public AboutView(AppConfig config, IUpdateService updateService)
         {
             _config = config;
+            _updateService = updateService;
             InitializeComponent();
 
             var version = Assembly.GetExecutingAssembly().GetName().Version;

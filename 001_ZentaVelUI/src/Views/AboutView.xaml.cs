@@ -12,19 +12,23 @@ public partial class AboutView : UserControl
 {
     private readonly IUpdateService _updateService;
 
-    public AboutView(IUpdateService updateService)
-    {
-        InitializeComponent();
-        _updateService = updateService;
-    }
-
     /// <summary>
     /// Async void is required for the event handler signature; exceptions are not expected because
-    /// CheckForUpdatesAsync catches its own.
+    /// CheckForUpdatesAsync and ApplyUpdateAsync catch their own.
     /// </summary>
     private async void CheckForUpdates_Click(object sender, RoutedEventArgs e)
     {
-        await _updateService.CheckForUpdatesAsync();
+        StatusText.Text = "Sprawdzanie aktualizacji...";
+        var update = await _updateService.CheckForUpdatesAsync();
+        if (update != null)
+        {
+            StatusText.Text = "Znaleziono nową wersję.";
+            await _updateService.ApplyUpdateAsync(update);
+        }
+        else
+        {
+            StatusText.Text = $"Brak nowszej wersji (zainstalowana: {_updateService.CurrentVersion}).";
+        }
     }
 
     private void Link_Click(object sender, RequestNavigateEventArgs e)

@@ -41,6 +41,8 @@ namespace ZentaVel.Core.Models
         public int ReadTimeout { get; set; }
         public string ArchivesPath { get; set; } = null!;
         public int UploadTimeoutMinutes { get; set; }
+        /// <summary>Remote folder of the installers offered by "Przygotuj instalację", one subfolder per category.</summary>
+        public string SoftwarePath { get; set; } = null!;
     }
 
     public class MirorexOptions
