@@ -133,14 +133,17 @@ namespace ZentaVel.Core.Services
         {
             var iconName = $"{appName}.png";
             var remotePath = string.IsNullOrEmpty(remoteIconsBase) ? iconName : $"{remoteIconsBase.TrimEnd('/')}/{iconName}";
-            if (!await FileExistsAsync(remotePath))
+            var localPath = Path.Combine(localIconsPath, iconName);
+            try
             {
+                await DownloadFileAsync(remotePath, localPath);
+                return localPath;
+            }
+            catch (FileNotFoundException)
+            {
+                // DownloadFileAsync already checks that the icon exists on the server.
                 return null;
             }
-
-            var localPath = Path.Combine(localIconsPath, iconName);
-            await DownloadFileAsync(remotePath, localPath);
-            return localPath;
         }
 
         public void Dispose()
