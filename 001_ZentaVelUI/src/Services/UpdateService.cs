@@ -80,6 +80,7 @@ public class UpdateService : global::IUpdateService
         catch (Exception ex)
         {
             System.Diagnostics.Debug.WriteLine($"Update failed: {ex.Message}");
+            System.Windows.MessageBox.Show($"Nie udało się zainstalować aktualizacji: {ex.Message}", "Aktualizacja");
         }
     }
 }

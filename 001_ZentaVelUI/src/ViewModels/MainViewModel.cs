@@ -520,8 +520,9 @@ public partial class MainViewModel : ObservableObject
                 _pendingUpdate = updateInfo;
                 if (isShowDialog)
                 {
-                    // The prompt is modal, so Invoke blocks until the user answers.
-                    System.Windows.Application.Current.Dispatcher.Invoke(() => 
+                    // The prompt is modal, so Invoke blocks until the user answers; the update it
+                    // starts is awaited through the task Invoke returns.
+                    await System.Windows.Application.Current.Dispatcher.Invoke(async () => 
                     {
                         var prompt = new ZentaVel.UI.Views.UpdatePromptView((string)updateInfo.TargetFullRelease.Version.ToString());
                         
@@ -529,7 +530,7 @@ public partial class MainViewModel : ObservableObject
                         
                         if (prompt.UpdateAccepted)
                         {
-                            _updateService.ApplyUpdateAsync(updateInfo);
+                            await _updateService.ApplyUpdateAsync(updateInfo);
                         }
                         else
                         {
@@ -564,10 +565,12 @@ public partial class MainViewModel : ObservableObject
             try
             {
                 // The list is emptied first so the old client's branches are not offered while the
-                // new ones load; if loading fails it stays empty.
+                // new ones load; if loading fails it stays empty. A reply that comes back after
+                // another client was chosen is dropped.
                 BranchLocations.Clear();
                 var branches = await _deviceService.GetBranchLocationsAsync(value.Id);
-                BranchLocations = new ObservableCollection<BranchLocation>(branches);
+                if (value == SelectedClient)
+                    BranchLocations = new ObservableCollection<BranchLocation>(branches);
             }
             catch { /* ignore */ }
         }
