@@ -1,54 +1,57 @@
 using System;
+using System.Diagnostics;
+using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Navigation;
-using System.Diagnostics;
-using ZentaVel.Core.Interfaces;
-using ZentaVel.UI.Services;
+using ZentaVel.Core.Models;
 
-namespace ZentaVel.UI.Views;
-
-public partial class AboutView : UserControl
+namespace ZentaVel.UI.Views
 {
-    private readonly IUpdateService _updateService;
-
-    /// <summary>
-    /// Async void is required for the event handler signature; exceptions are not expected because
-    /// CheckForUpdatesAsync and ApplyUpdateAsync catch their own.
-    /// </summary>
-    private async void CheckForUpdates_Click(object sender, RoutedEventArgs e)
+    public partial class AboutView : UserControl
     {
-        StatusText.Text = "Sprawdzanie aktualizacji...";
-        var update = await _updateService.CheckForUpdatesAsync();
-        if (update != null)
-        {
-            StatusText.Text = "Znaleziono nową wersję.";
-            await _updateService.ApplyUpdateAsync(update);
-        }
-        else
-        {
-            StatusText.Text = $"Brak nowszej wersji (zainstalowana: {_updateService.CurrentVersion}).";
-        }
-    }
+        private readonly AppConfig _config;
 
-    private void Link_Click(object sender, RequestNavigateEventArgs e)
-    {
-        try
+        public AboutView(AppConfig config, IUpdateService updateService)
         {
-            // UseShellExecute is needed to open a URI in the default browser on .NET 8; without it
-            // Process.Start treats the URI as an executable path.
-            Process.Start(new ProcessStartInfo
+            _config = config;
+            _updateService = updateService;
+            InitializeComponent();
+
+            var version = Assembly.GetExecutingAssembly().GetName().Version;
+            VersionText.Text = $"Wersja: {version?.ToString(3) ?? "0.0.0"}";
+        }
+
+        private void OpenCompanySite_Click(object sender, RoutedEventArgs e)
+        {
+            // With no configured URL the click does nothing, without any message.
+            if (!string.IsNullOrEmpty(_config.Services?.CompanyUrl))
             {
-                FileName = e.Uri.AbsoluteUri,
-                UseShellExecute = true
-            });
+            try
+            {
+                // UseShellExecute is needed under .NET 8 for a URL to open in the default browser
+                // rather than be run as an executable.
+                Process.Start(new ProcessStartInfo(_config.Services.CompanyUrl) { UseShellExecute = true });
+            }
+                catch (Exception ex)
+                {
+                    MessageBox.Show($"Błąd otwierania strony: {ex.Message}", "Błąd", MessageBoxButton.OK, MessageBoxImage.Error);
+                }
+            }
         }
-        catch
+
+        private void OpenLicense_Click(object sender, RoutedEventArgs e)
         {
-            // Silent fail
+            MessageBox.Show("Funkcjonalność otwierania licencji nie została jeszcze zaimplementowana.", "Informacja", MessageBoxButton.OK, MessageBoxImage.Information);
         }
-        // Marks the navigation handled so the Hyperlink does not also try to navigate inside the
-        // control.
-        e.Handled = true;
+
+        private void BackToDashboard_Click(object sender, RoutedEventArgs e)
+        {
+            // Navigation goes through the host window; if the view is hosted anywhere but
+            // MainWindow, the click does nothing.
+            if (Window.GetWindow(this) is MainWindow mainWindow)
+            {
+                mainWindow.NavigateToDashboard();
+            }
+        }
     }
 }
