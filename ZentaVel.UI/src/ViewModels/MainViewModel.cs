@@ -592,12 +592,9 @@ public partial class MainViewModel : ObservableObject
             // Only the first three characters of the branch code are used; shorter codes,
             // including the "NULL" placeholder, are kept whole.
             string shortLocation = locationCode.Length > 3 ? locationCode.Substring(0, 3) : locationCode;
-            shortLocation = shortLocation ?? "NULL";
 
             string devicePurpose = SelectedDeviceType?.Code ?? "NULL";
             string stationNum = StationNumber?.Trim() ?? "1";
-            devicePurpose = devicePurpose ?? "NULL";
-            stationNum = stationNum ?? "1";
 
             // Określ czy końcówka to "SRV" czy skrót typu pc/lap/ste + stacja
             string suffix;

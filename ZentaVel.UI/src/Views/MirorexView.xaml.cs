@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using ZentaVel.Core.Models;
 using ZentaVel.Core.Interfaces;
-using ZentaVel.UI.Views;
 using Microsoft.Win32;
 
 namespace ZentaVel.UI.Views
@@ -106,7 +105,7 @@ namespace ZentaVel.UI.Views
 
             try
             {
-                var saveFileDialog = new Microsoft.Win32.SaveFileDialog
+                var saveFileDialog = new SaveFileDialog
                 {
                     FileName = fileName,
                     Filter = "Wszystkie pliki (*.*)|*.*|Pliki instalacyjne (*.exe)|*.exe|Pliki zip (*.zip)|*.zip",

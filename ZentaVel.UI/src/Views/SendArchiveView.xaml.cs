@@ -20,8 +20,8 @@ namespace ZentaVel.UI.Views
 {
     public partial class SendArchiveView : UserControl, INotifyPropertyChanged
     {
-        private readonly ZentaVel.Core.Models.AppConfig _config;
-        private readonly ZentaVel.Core.Interfaces.IArchiveService _archiveService;
+        private readonly AppConfig _config;
+        private readonly IArchiveService _archiveService;
         // single user-facing searching message
         private const string SearchingMessage = "Szukam archiwów...";
 
